@@ -100,8 +100,9 @@ namespace ConfigParserAndValidator
 
         /// <summary>
         /// Pre and post installers are optional, and a missing section or exe path is skipped
-        /// without error. A path ending in .exe is copied into the staging folder and overwrites a
-        /// file of the same name already there.
+        /// without error. An existing path ending in .exe is copied into the staging folder and
+        /// overwrites a file of the same name already there; a missing one is left to the command
+        /// check, which logs it.
         /// </summary>
         public Boolean prepostInstallerDetails() 
         {
@@ -112,7 +113,7 @@ namespace ConfigParserAndValidator
                     LogToConfiguredMethods.Instance.WriteDominionLogCLI("Pre Installer File should be an exe file.", LogLevel.ERROR);
                     prepostInstaller = false;
                 }
-                else
+                else if (System.IO.File.Exists(confParser.configData.preInstaller.exePath))
                 {
                     // The copy keeps the base file name but always gives it a lower-case ".exe"
                     // ending. For example "Setup.EXE" is staged as "Setup.exe".
@@ -135,7 +136,7 @@ namespace ConfigParserAndValidator
                     LogToConfiguredMethods.Instance.WriteDominionLogCLI("Post Installer File should be an exe file.", LogLevel.ERROR);
                     prepostInstaller = false;
                 }
-                else
+                else if (System.IO.File.Exists(confParser.configData.postInstaller.exePath))
                 {
                     System.IO.File.Copy(confParser.configData.postInstaller.exePath, System.IO.Path.Combine(DominionData.MyGlobals.WUZip1tempfolderinfo.FullName, System.IO.Path.GetFileNameWithoutExtension(confParser.configData.postInstaller.exePath) + ".exe"), true);
                 }

@@ -70,5 +70,16 @@ namespace ConfigParserAndValidator.Tests
             Assert.Equal(expected, new ConfigValidator(parser).prepostInstallerDetails());
             Assert.Equal(name == "pre.exe", File.Exists(Path.Combine(MyGlobals.WUZip1tempfolderinfo.FullName, name)));
         }
+
+        [Fact]
+        public void PrepostInstallerDetailsReportsMissingInstallers()
+        {
+            ConfigParser parser = new ConfigParser("unused.inf");
+            String folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            parser.configData.preInstaller = new PrePostInstaller { exePath = Path.Combine(folder, "pre.exe") };
+            parser.configData.postInstaller = new PrePostInstaller { exePath = Path.Combine(folder, "post.exe") };
+
+            Assert.False(new ConfigValidator(parser).prepostInstallerDetails());
+        }
     }
 }
