@@ -80,11 +80,11 @@ namespace ConfigParserAndValidator
                 // Opens the file with SetupAPI; iErrorLine receives the failing line on a syntax
                 // error. The handle is closed in the finally block on every path, including when
                 // opening fails.
-                configHandle = SetUpApiFunctions.SetupOpenInfFile(configFilePath, null, 3, out iErrorLine);
+                configHandle = SetUpApiFunctions.SetupOpenInfFile(configFilePath, null, Constants.INF_STYLE_OLDNT | Constants.INF_STYLE_WIN4, out iErrorLine);
 
                 // SetupOpenInfFile returns INVALID_HANDLE_VALUE (-1) on failure, so only a handle
                 // other than -1 counts as opened.
-                if (configHandle.ToInt64() != -1)
+                if (configHandle.ToInt64() != Constants.INVALID_HANDLE_VALUE)
                 {
 
                     int sectionIndex = 0;
