@@ -198,7 +198,7 @@ namespace ConfigParserAndValidator
                                     configData.isInstallAppUsingTorritixInstallerSelected = Convert.ToBoolean(FetchSectionData("appx_config", "installusingdellinstaller"));
                                     break;
                                 default:
-                                    LogToConfiguredMethods.Instance.WriteDominionLogCLI("Found an unsupported section:  " + conSection.ToString().ToUpper(), LogLevel.Normal, LogCategory.Error);
+                                    LogToConfiguredMethods.Instance.WriteDominionLogCLI("Found an unsupported section:  " + conSection.ToUpper(), LogLevel.Normal, LogCategory.Error);
                                     return false;
                             }
                         }
@@ -314,7 +314,7 @@ namespace ConfigParserAndValidator
             catch (System.Exception e)
             {
                 isError = true;
-                LogToConfiguredMethods.Instance.WriteDominionLogCLI(("Exception while getting the " + section + " section." + e.Message), LogLevel.Normal, LogCategory.Error);
+                LogToConfiguredMethods.Instance.WriteDominionLogCLI("Exception while getting the " + section + " section." + e.Message, LogLevel.Normal, LogCategory.Error);
             }
         }
 
@@ -427,10 +427,8 @@ namespace ConfigParserAndValidator
                             strBuilder1 = new StringBuilder(requiredSize);
                             SetUpApiFunctions.SetupGetStringField(ref Context, 0, strBuilder1, requiredSize, out requiredSize);
 
-                            // The first test lowercases the key, but the case-insensitive compare
-                            // already makes that redundant. Both markers are matched regardless of
-                            // case.
-                            if ((string.Compare(strBuilder1.ToString().ToLower(), "containervalue", true) == 0)||(string.Compare(strBuilder1.ToString(), "optionvalue", true) == 0))
+                            // Both markers are matched regardless of case.
+                            if ((string.Compare(strBuilder1.ToString(), "containervalue", true) == 0)||(string.Compare(strBuilder1.ToString(), "optionvalue", true) == 0))
                             {
                                 if (vendorDataElements != null)
                                 {
@@ -586,7 +584,6 @@ namespace ConfigParserAndValidator
         /// </summary>
         public string FetchSectionData(String section, String key)
         {
-            string strData;
             Int32 requiredSize = 0;
             try
             {
@@ -605,8 +602,7 @@ namespace ConfigParserAndValidator
                     }
                     StringBuilder strBuilder2 = new StringBuilder(requiredSize);
                     SetUpApiFunctions.SetupGetLineText(ref Context, IntPtr.Zero, null, null, strBuilder2, requiredSize, ref requiredSize);
-                    strData = strBuilder2.ToString();
-                    return (strData);
+                    return strBuilder2.ToString();
                 }
                 return null;
             }

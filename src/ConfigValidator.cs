@@ -58,35 +58,30 @@ namespace ConfigParserAndValidator
                 LogToConfiguredMethods.Instance.WriteDominionLogCLI("Error in Component ID: " + valResult, LogLevel.ERROR);
                 additionalParameters = false;
             }
-            valResult = "";
             valResult = additonalDetailsValidator.validatePackageVersion(confParser.configData.additionalParameters.packageVersion).Result;
             if (!String.IsNullOrEmpty(valResult))
             {
                 LogToConfiguredMethods.Instance.WriteDominionLogCLI("Error in Package Version : " + valResult, LogLevel.ERROR);
                 additionalParameters = false;
             }
-            valResult = "";
             valResult = additonalDetailsValidator.validateAppliesTo(confParser.configData.additionalParameters.supportedDeviceNames).Result;
             if (!String.IsNullOrEmpty(valResult))
             {
                 LogToConfiguredMethods.Instance.WriteDominionLogCLI("Error in supportedDeviceNames : " + valResult, LogLevel.ERROR);
                 additionalParameters = false;
             }
-            valResult = "";
             valResult = additonalDetailsValidator.validateDriverName(confParser.configData.additionalParameters.driverName).Result;
             if (!String.IsNullOrEmpty(valResult))
             {
                 LogToConfiguredMethods.Instance.WriteDominionLogCLI("Error in driver name : " + valResult, LogLevel.ERROR);
                 additionalParameters = false;
             }
-            valResult = "";
             valResult = additonalDetailsValidator.validateStagingDelay(confParser.configData.additionalParameters.stagingDelay).Result;
             if (!String.IsNullOrEmpty(valResult))
             {
                 LogToConfiguredMethods.Instance.WriteDominionLogCLI("Error in staging Delay : " + valResult, LogLevel.ERROR);
                 additionalParameters = false;
             }
-            valResult = "";
             valResult = additonalDetailsValidator.validateSubsytemValue(confParser.configData.additionalParameters.subSystem).Result;
             if (!String.IsNullOrEmpty(valResult))
             {
