@@ -380,8 +380,8 @@ namespace ConfigParserAndValidator
                 {
 
                     int requiredSize = 0;
-                    StringBuilder strBuilder1;
-                    StringBuilder strBuilder2;
+                    StringBuilder keyBuilder;
+                    StringBuilder valueBuilder;
 
                     // Field 0 is the key on the line. A zero size ends reading the section without
                     // adding this behavior to behaviorsData.
@@ -391,15 +391,15 @@ namespace ConfigParserAndValidator
                         return;
                     }
 
-                    strBuilder1 = new StringBuilder(requiredSize);
-                    SetUpApiFunctions.SetupGetStringField(ref Context, 0, strBuilder1, requiredSize, out requiredSize);
+                    keyBuilder = new StringBuilder(requiredSize);
+                    SetUpApiFunctions.SetupGetStringField(ref Context, 0, keyBuilder, requiredSize, out requiredSize);
 
                     // A behavior section must begin with optionvalue or containervalue. Each later
                     // marker closes the current element and starts a new one.
-                    if (string.Compare(strBuilder1.ToString(), "containervalue", true) == 0 || string.Compare(strBuilder1.ToString(), "optionvalue", true) == 0)
+                    if (string.Compare(keyBuilder.ToString(), "containervalue", true) == 0 || string.Compare(keyBuilder.ToString(), "optionvalue", true) == 0)
                     {
                         vendorDataElements = new VendorDataElementsAttributes();
-                        if (string.Compare(strBuilder1.ToString(), "containervalue", true) == 0)
+                        if (string.Compare(keyBuilder.ToString(), "containervalue", true) == 0)
                         {
                             isContainer = true;
                             behaviorData.cmdWithContainer = true;
@@ -424,11 +424,11 @@ namespace ConfigParserAndValidator
                                 return;
                             }
 
-                            strBuilder1 = new StringBuilder(requiredSize);
-                            SetUpApiFunctions.SetupGetStringField(ref Context, 0, strBuilder1, requiredSize, out requiredSize);
+                            keyBuilder = new StringBuilder(requiredSize);
+                            SetUpApiFunctions.SetupGetStringField(ref Context, 0, keyBuilder, requiredSize, out requiredSize);
 
                             // Both markers are matched regardless of case.
-                            if ((string.Compare(strBuilder1.ToString(), "containervalue", true) == 0)||(string.Compare(strBuilder1.ToString(), "optionvalue", true) == 0))
+                            if ((string.Compare(keyBuilder.ToString(), "containervalue", true) == 0)||(string.Compare(keyBuilder.ToString(), "optionvalue", true) == 0))
                             {
                                 if (vendorDataElements != null)
                                 {
@@ -436,7 +436,7 @@ namespace ConfigParserAndValidator
                                 }
 
                                 vendorDataElements = new VendorDataElementsAttributes();
-                                if (string.Compare(strBuilder1.ToString(), "containervalue", true) == 0)
+                                if (string.Compare(keyBuilder.ToString(), "containervalue", true) == 0)
                                 {
                                     // Two containervalue lines in a row are reported as an error,
                                     // yet the second container element is still built.
@@ -485,27 +485,27 @@ namespace ConfigParserAndValidator
                             {
                                 return;
                             }
-                            strBuilder2 = new StringBuilder(requiredSize);
-                            SetUpApiFunctions.SetupGetStringField(ref Context, 1, strBuilder2, requiredSize, out requiredSize);
+                            valueBuilder = new StringBuilder(requiredSize);
+                            SetUpApiFunctions.SetupGetStringField(ref Context, 1, valueBuilder, requiredSize, out requiredSize);
 
-                            switch (strBuilder1.ToString().ToLower())
+                            switch (keyBuilder.ToString().ToLower())
                             {
                                 case "switch":
-                                    vendorDataElements.switchAttribute = strBuilder2.ToString();
+                                    vendorDataElements.switchAttribute = valueBuilder.ToString();
                                     break;
                                 case "requiresvalue":
-                                    vendorDataElements.requiresvalue = Convert.ToBoolean(strBuilder2.ToString());
+                                    vendorDataElements.requiresvalue = Convert.ToBoolean(valueBuilder.ToString());
                                     break;
                                 case "value":
-                                    vendorDataElements.value = strBuilder2.ToString();
+                                    vendorDataElements.value = valueBuilder.ToString();
                                     break;
                                 case "enclose":
                                     // HTML entities are decoded, so an enclose value written as
                                     // &quot; becomes a literal quote character.
-                                    vendorDataElements.enclose = WebUtility.HtmlDecode(strBuilder2.ToString());
+                                    vendorDataElements.enclose = WebUtility.HtmlDecode(valueBuilder.ToString());
                                     break;
                                 case "valuedelimiter":
-                                    vendorDataElements.valuedelimiter = strBuilder2.ToString();
+                                    vendorDataElements.valuedelimiter = valueBuilder.ToString();
                                     break;
                                 // An unknown attribute stops the section at once. The behavior is
                                 // not added and the parse is marked failed.
@@ -600,9 +600,9 @@ namespace ConfigParserAndValidator
                     {
                         return null;
                     }
-                    StringBuilder strBuilder2 = new StringBuilder(requiredSize);
-                    SetUpApiFunctions.SetupGetLineText(ref Context, IntPtr.Zero, null, null, strBuilder2, requiredSize, ref requiredSize);
-                    return strBuilder2.ToString();
+                    StringBuilder lineText = new StringBuilder(requiredSize);
+                    SetUpApiFunctions.SetupGetLineText(ref Context, IntPtr.Zero, null, null, lineText, requiredSize, ref requiredSize);
+                    return lineText.ToString();
                 }
                 return null;
             }

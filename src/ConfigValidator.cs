@@ -28,12 +28,12 @@ namespace ConfigParserAndValidator
         {
             try
             {
-                Boolean cnfData = ValidateAdditionalParameters();
+                Boolean additionalParameters = ValidateAdditionalParameters();
                 Boolean appxData = validateAppxParameters();
-                Boolean preInstaller = prepostInstallerDetails();
+                Boolean prepostInstaller = prepostInstallerDetails();
                 Boolean vendorInstaller = ValidateVendorExeDetails();
 
-                if (cnfData && appxData && preInstaller && vendorInstaller)
+                if (additionalParameters && appxData && prepostInstaller && vendorInstaller)
                 {
                     return true;
                 }
@@ -266,15 +266,15 @@ namespace ConfigParserAndValidator
             Boolean appXData = true;
             if (confParser.configData.appxDatas != null && confParser.configData.appxDatas.Count > 0)
             {
-                foreach (AppxData appx1 in confParser.configData.appxDatas)
+                foreach (AppxData appx in confParser.configData.appxDatas)
                 {
-                    if (!appx1.folderName.ToLower().EndsWith(".zip")) {
-                        LogToConfiguredMethods.Instance.WriteDominionLogCLI("Mentioned appx folder name : " + appx1.folderName + "should have a .zip extension", LogLevel.ERROR);
+                    if (!appx.folderName.ToLower().EndsWith(".zip")) {
+                        LogToConfiguredMethods.Instance.WriteDominionLogCLI("Mentioned appx folder name : " + appx.folderName + "should have a .zip extension", LogLevel.ERROR);
                         appXData = false;
                     }
-                    if (!appx1.mainAppx.ToLower().EndsWith(".appx"))
+                    if (!appx.mainAppx.ToLower().EndsWith(".appx"))
                     {
-                        LogToConfiguredMethods.Instance.WriteDominionLogCLI("Mentioned main appx name : " + appx1.mainAppx + "should have a .appx extension", LogLevel.ERROR);
+                        LogToConfiguredMethods.Instance.WriteDominionLogCLI("Mentioned main appx name : " + appx.mainAppx + "should have a .appx extension", LogLevel.ERROR);
                         appXData = false;
                     }
                 }
