@@ -3,7 +3,8 @@ using System;
 namespace ConfigParserAndValidator
 {
     /// <summary>
-    /// Config keys are lower case, which suggests lookups are made on lower-cased names.
+    /// Section and key names of the config file in lower case, the SetupAPI values used to read it
+    /// and the vendor return codes.
     /// </summary>
     class Constants
     {
