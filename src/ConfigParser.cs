@@ -93,35 +93,35 @@ namespace ConfigParserAndValidator
                     // The first call passes no buffer so SetupAPI reports the size the section
                     // name needs. The builder is then sized to that before each real call.
                     SetUpApiFunctions.SetupEnumInfSections(configHandle, sectionIndex, null, 0, out requiredSize);
-                    StringBuilder conSections = new StringBuilder(requiredSize);
+                    StringBuilder sectionNameBuilder = new StringBuilder(requiredSize);
 
                     List<String> allConfSectionKeys = new List<string>();
 
                     // Enumeration stops when SetupEnumInfSections returns false past the last
                     // section. Each pass sizes the buffer for the next index before the loop test
                     // reads into it.
-                    while (SetUpApiFunctions.SetupEnumInfSections(configHandle, sectionIndex, conSections, conSections.Capacity, out requiredSize))
+                    while (SetUpApiFunctions.SetupEnumInfSections(configHandle, sectionIndex, sectionNameBuilder, sectionNameBuilder.Capacity, out requiredSize))
                     {
                         //Collecting all the conf file section keys
-                        if (FetchSectionKeys(conSections.ToString()) != null)
+                        if (FetchSectionKeys(sectionNameBuilder.ToString()) != null)
                         {
                             // FetchSectionKeys is called twice per section, and each call moves
                             // the shared Context. Only the second result is kept.
-                            allConfSectionKeys.AddRange(FetchSectionKeys(conSections.ToString()));
+                            allConfSectionKeys.AddRange(FetchSectionKeys(sectionNameBuilder.ToString()));
                         }
 
                         // The prefix test is case-insensitive and matches any appx_details* name.
                         // The count sets how many numbered sections from 1 upward must exist
                         // later.
-                        if (conSections.ToString().StartsWith("appx_details", StringComparison.OrdinalIgnoreCase))
+                        if (sectionNameBuilder.ToString().StartsWith("appx_details", StringComparison.OrdinalIgnoreCase))
                         {
                             appxDetailsCount++;
                         }
-                        allConfSections.Add(conSections.ToString());
+                        allConfSections.Add(sectionNameBuilder.ToString());
                         sectionIndex++;
                         requiredSize = 0;
                         SetUpApiFunctions.SetupEnumInfSections(configHandle, sectionIndex, null, 0, out requiredSize);
-                        conSections = new StringBuilder(requiredSize);
+                        sectionNameBuilder = new StringBuilder(requiredSize);
                     }
 
                     
